@@ -7,7 +7,7 @@ namespace Garbelor.Geo
 
     class Program
     {
-        const string GEO_FILE = @"..\..\data\opengeodb-0.2.4d-UTF8-text-plz.txt";
+        const string GEO_FILE = @"../../data/opengeodb-0.2.4d-UTF8-text-plz.txt";
         const double EARTH_RADIUS = 6378.137;
 
         static List<GeoLocation> locationList;

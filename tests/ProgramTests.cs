@@ -1,0 +1,69 @@
+namespace Garbelor.Geo.Tests
+{
+    using System;
+    using System.Globalization;
+    using System.IO;
+    using Xunit;
+
+    public class ProgramTests
+    {
+        // The program asks again for ever at the end of input; this reader throws there instead,
+        // so a broken lookup fails the test rather than hanging it.
+        private class EndingReader : StringReader
+        {
+            public EndingReader(string input) : base(input) { }
+
+            public override string ReadLine()
+            {
+                return base.ReadLine() ?? throw new EndOfStreamException("The program asked for more input.");
+            }
+        }
+
+        private static string RunProgram(string input)
+        {
+            string runFolder = Path.Combine(AppContext.BaseDirectory, "bin", "Debug");
+            Directory.CreateDirectory(runFolder);
+            Directory.SetCurrentDirectory(runFolder);
+            CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+
+            StringWriter output = new StringWriter();
+            Console.SetIn(new EndingReader(input));
+            Console.SetOut(output);
+            typeof(GeoLocation).Assembly.EntryPoint.Invoke(null, null);
+            return output.ToString();
+        }
+
+        [Fact]
+        public void DistanceJobPrintsKmBetweenTwoCodes()
+        {
+            string output = RunProgram("10117\n80331\n10117\n1\n");
+
+            Assert.Contains("Location: Berlin (13.3889/52.517)", output);
+            Assert.Contains("Location: München (11.5755/48.1372)", output);
+            Assert.Contains("Distance between Postal Codes: 504.26 km", output);
+        }
+
+        [Fact]
+        public void RadiusJobListsPlacesInsideOnly()
+        {
+            string output = RunProgram("10117\n10117\n10117\n50\n");
+            string list = output.Substring(output.IndexOf("Postal Codes within a radius of 50 km from Berlin:"));
+
+            Assert.Contains("10117 Berlin", list);
+            Assert.Contains("14467 Potsdam", list);
+            Assert.Contains("16515 Oranienburg", list);
+            Assert.DoesNotContain("20095 Hamburg", list);
+            Assert.DoesNotContain("01067 Dresden", list);
+        }
+
+        [Fact]
+        public void UnknownAndEmptyCodesAreReportedAndAskedAgain()
+        {
+            string output = RunProgram("99999\n\n01067\n10117\n10117\n1\n");
+
+            Assert.Contains("No Location found with postal code '99999'.\nEnter German Postal Code 1: ", output);
+            Assert.Contains("No Location found with postal code ''.\nEnter German Postal Code 1: Location: Dresden", output);
+            Assert.Contains("Distance between Postal Codes:", output);
+        }
+    }
+}
