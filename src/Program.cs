@@ -126,6 +126,9 @@ namespace Garbelor.Geo
 
                 string postalCode1 = Console.ReadLine();
 
+                // At the end of input no code can follow, so asking again would never end.
+                if (postalCode1 == null) throw new EndOfStreamException("No postal code before the end of input.");
+
                 location = GetGeoLocationForPostalCode(postalCode1);
 
                 if (location == null)
@@ -162,10 +165,12 @@ namespace Garbelor.Geo
         {
             // This is the spherical law of cosines: the central angle in radians times the radius
             // in km. Two points on one meridian, 1 degree apart, give 6378.137 * π/180 ≈ 111.3 km.
-            double distance = Math.Acos(
+            // Rounding can push the cosine of a zero angle just above 1, where Acos gives NaN, so
+            // it is capped at 1.
+            double distance = Math.Acos(Math.Min(1,
                 Math.Sin(location1.LatitudeRad) * Math.Sin(location2.LatitudeRad) +
                 Math.Cos(location1.LatitudeRad) * Math.Cos(location2.LatitudeRad) * Math.Cos(location2.LongitudeRad - location1.LongitudeRad)
-                ) * EARTH_RADIUS;
+                )) * EARTH_RADIUS;
 
             return distance;
         }

@@ -7,8 +7,8 @@ namespace Garbelor.Geo.Tests
 
     public class ProgramTests
     {
-        // The program asks again for ever at the end of input; this reader throws there instead,
-        // so a broken lookup fails the test rather than hanging it.
+        // This reader throws at the end of input itself, so a broken lookup fails the test even
+        // if the program's own end-of-input stop is lost, rather than hanging it.
         private class EndingReader : StringReader
         {
             public EndingReader(string input) : base(input) { }
@@ -41,6 +41,9 @@ namespace Garbelor.Geo.Tests
             Assert.Contains("Location: Berlin (13.3889/52.517)", output);
             Assert.Contains("Location: München (11.5755/48.1372)", output);
             Assert.Contains("Distance between Postal Codes: 504.26 km", output);
+
+            // Freising's latitude rounds the cosine of its distance to itself just above 1.
+            Assert.Contains("Distance between Postal Codes: 0.00 km", RunProgram("85354\n85354\n10117\n1\n"));
         }
 
         [Fact]
