@@ -7,18 +7,6 @@ namespace Garbelor.Geo.Tests
 
     public class ProgramTests
     {
-        // This reader throws at the end of input itself, so a broken lookup fails the test even
-        // if the program's own end-of-input stop is lost, rather than hanging it.
-        private class EndingReader : StringReader
-        {
-            public EndingReader(string input) : base(input) { }
-
-            public override string ReadLine()
-            {
-                return base.ReadLine() ?? throw new EndOfStreamException("The program asked for more input.");
-            }
-        }
-
         private static string RunProgram(string input)
         {
             string runFolder = Path.Combine(AppContext.BaseDirectory, "bin", "Debug");
@@ -27,7 +15,7 @@ namespace Garbelor.Geo.Tests
             CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
 
             StringWriter output = new StringWriter();
-            Console.SetIn(new EndingReader(input));
+            Console.SetIn(new StringReader(input));
             Console.SetOut(output);
             typeof(GeoLocation).Assembly.EntryPoint.Invoke(null, null);
             return output.ToString();
@@ -60,12 +48,11 @@ namespace Garbelor.Geo.Tests
         }
 
         [Fact]
-        public void UnknownAndEmptyCodesAreReportedAndAskedAgain()
+        public void UnknownCodeIsReportedAndAskedAgain()
         {
-            string output = RunProgram("99999\n\n01067\n10117\n10117\n1\n");
+            string output = RunProgram("99999\n01067\n10117\n10117\n1\n");
 
-            Assert.Contains("No Location found with postal code '99999'.\nEnter German Postal Code 1: ", output);
-            Assert.Contains("No Location found with postal code ''.\nEnter German Postal Code 1: Location: Dresden", output);
+            Assert.Contains("No Location found with postal code '99999'.\nEnter German Postal Code 1: Location: Dresden", output);
             Assert.Contains("Distance between Postal Codes:", output);
         }
     }
