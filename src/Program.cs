@@ -124,16 +124,16 @@ namespace Garbelor.Geo
                 // Get Postal Code
                 Console.Write(commandText);
 
-                string postalCode1 = Console.ReadLine();
+                string postalCode = Console.ReadLine();
 
                 // At the end of input no code can follow, so asking again would never end.
-                if (postalCode1 == null) throw new EndOfStreamException("No postal code before the end of input.");
+                if (postalCode == null) throw new EndOfStreamException("No postal code before the end of input.");
 
-                location = GetGeoLocationForPostalCode(postalCode1);
+                location = GetGeoLocationForPostalCode(postalCode);
 
                 if (location == null)
                 {
-                    Console.WriteLine("No Location found with postal code '{0}'.", postalCode1);
+                    Console.WriteLine("No Location found with postal code '{0}'.", postalCode);
                 }
             }
 
